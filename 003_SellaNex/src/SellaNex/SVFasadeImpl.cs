@@ -1,0 +1,273 @@
+using System;
+using System.Collections.Generic;
+using NHibernate;
+using NHibernate.Tool.hbm2ddl;
+using be.evtevik.SellaNex.Database.Objects;
+using NHibernate.Criterion;
+using System.Web;
+
+namespace be.evtevik.SellaNex.Database
+{
+    public static class SVFasadeImpl
+    {
+        private static Season GetCurrentSeason()
+        {
+            try
+            {
+                return (Season)HttpContext.Current.Session["season"];
+            }
+            catch (Exception)
+            {
+                Season season = new Season();
+                season.SeasonId = 0;
+                season.Name = "";
+                season.StartDate = DateTime.MinValue;
+                season.EndDate = DateTime.MaxValue;
+                return season;
+            }
+        }
+
+        public static ITransaction GetTransaction()
+        {
+            return NHibernateHttpModule.CurrentSession.Transaction;
+        }
+
+        public static ITransaction BeginTransaction()
+        {
+            return NHibernateHttpModule.CurrentSession.BeginTransaction();
+        }
+
+        #region EventInstance
+
+        /// <summary>
+        /// Retrieves all event instances of the current season.
+        /// </summary>
+        public static IList<EventInstance> GetEventInstancesList()
+        {
+            ISession session = NHibernateHttpModule.CurrentSession;
+            Season season = GetCurrentSeason();
+
+            ICriteria crit = session.CreateCriteria(typeof(EventInstance));
+            ICriterion expr = Restrictions.Between("StartDate", season.StartDate, season.EndDate);
+            crit.Add(expr);
+
+            Order order = new Order("StartDate", true);
+            crit.AddOrder(order);
+            crit.SetFetchMode("Event", FetchMode.Join);
+            crit.SetFetchMode("EventDetail", FetchMode.Join);
+            crit.SetFetchMode("Category", FetchMode.Join);
+            IList<EventInstance> list = crit.List<EventInstance>();
+            return list;
+        }
+        /// <summary>
+        /// Retrieves an event based on its eventInstanceId.
+        /// </summary>
+        /// <param name="eventInstanceId">Identifies the event.</param>
+        /// <returns>An event instance.</returns>
+        public static EventInstance GetEventInstance(int eventInstanceId)
+        {
+            ISession session = NHibernateHttpModule.CurrentSession;
+            ICriteria crit = session.CreateCriteria(typeof(EventInstance));
+            ICriterion expr = Restrictions.Eq("Id", eventInstanceId);
+            crit.Add(expr);
+            EventInstance ei = crit.UniqueResult<EventInstance>();
+            return ei;
+        }
+        #endregion
+        #region Category
+
+        public static IList<Category> GetCategoriesList()
+        {
+            ISession session = NHibernateHttpModule.CurrentSession;
+            ICriteria crit = session.CreateCriteria(typeof(Category));
+            Order order = new Order("Order", true);
+            crit.AddOrder(order);
+            IList<Category> list = crit.List<Category>();
+            return list;
+        }
+        #endregion
+
+        #region Member
+        public static IList<Member> GetMembersList()
+        {
+            ISession session = NHibernateHttpModule.CurrentSession;
+            ICriteria crit = session.CreateCriteria(typeof(Member));
+            Order order = new Order("Name", true);
+            crit.AddOrder(order);
+            IList<Member> list = crit.List<Member>();
+            return list;
+        }
+        public static void UpdateMember(Member member)
+        {
+            ISession session = NHibernateHttpModule.CurrentSession;
+            session.Update(member);
+        }
+        public static Member InsertMember(Member member)
+        {
+            ISession session = NHibernateHttpModule.CurrentSession;
+            session.Save(member);
+            return member;
+        }
+        public static void DeleteMember(int memberId)
+        {
+            ISession session = NHibernateHttpModule.CurrentSession;
+            // query member
+            ICriteria crit = session.CreateCriteria(typeof(Member));
+            ICriterion expr = Restrictions.Eq("MemberId", memberId);
+            crit.Add(expr);
+            Member member = crit.UniqueResult<Member>();
+            // delete presences
+            foreach (Presence p in member.Presences)
+                session.Delete(p);
+            // delete member
+            session.Delete(member);
+        }
+        public static Member GetMember(int memberId)
+        {
+            ISession session = NHibernateHttpModule.CurrentSession;
+            ICriteria crit = session.CreateCriteria(typeof(Member));
+            ICriterion expr = Restrictions.Eq("MemberId", memberId);
+            crit.Add(expr);
+            Member member = crit.UniqueResult<Member>();
+            return member;
+        }
+        #endregion
+
+        #region Presence
+        public static IList<Presence> GetPresenceList()
+        {
+            ISession session = NHibernateHttpModule.CurrentSession;
+            ICriteria crit = session.CreateCriteria(typeof(Presence));
+            Order order = new Order("EventInstance.Id", true);
+            Order order2 = new Order("Member.MemberId", true);
+            crit.AddOrder(order);
+            crit.AddOrder(order2);
+            IList<Presence> list = crit.List<Presence>();
+            return list;
+        }
+        public static IList<Presence> GetPresenceList(int eventInstanceId)
+        {
+            ISession session = NHibernateHttpModule.CurrentSession;
+            ICriteria crit = session.CreateCriteria(typeof(Presence));
+            ICriterion expr = Restrictions.Eq("EventInstance.Id", eventInstanceId);
+            crit.Add(expr);
+            Order order = new Order("Member.MemberId", true);
+            crit.AddOrder(order);
+            IList<Presence> list = crit.List<Presence>();
+            return list;
+        }
+        public static IList<Presence> GetMemberPresenceList(int memberId)
+        {
+            ISession session = NHibernateHttpModule.CurrentSession;
+            Season season = GetCurrentSeason();
+
+            ICriteria crit = session.CreateCriteria(typeof(Presence));
+            crit.CreateAlias("EventInstance", "event");
+            crit.Add(Restrictions.Eq("Member.MemberId", memberId));
+            crit.Add(Restrictions.Between("event.StartDate", season.StartDate, season.EndDate));
+            Order order = new Order("event.StartDate", true);
+            crit.AddOrder(order);
+            IList<Presence> list = crit.List<Presence>();
+            return list;
+        }
+        public static Presence GetPresence(int presenceId)
+        {
+            ISession session = NHibernateHttpModule.CurrentSession;
+            ICriteria crit = session.CreateCriteria(typeof(Presence));
+            crit.Add(Restrictions.Eq("PresenceId", presenceId));
+            Presence presence = crit.UniqueResult<Presence>();
+            return presence;
+        }
+        public static Presence InsertPresence(Presence presence)
+        {
+            ISession session = NHibernateHttpModule.CurrentSession;
+            session.Save(presence);
+            return presence;
+        }
+        public static void UpdatePresence(Presence presence)
+        {
+            ISession session = NHibernateHttpModule.CurrentSession;
+            session.Update(presence);
+        }
+        public static void DeletePresence(int presenceId)
+        {
+            ISession session = NHibernateHttpModule.CurrentSession;
+            // query presence
+            ICriteria crit = session.CreateCriteria(typeof(Presence));
+            ICriterion expr = Restrictions.Eq("PresenceId", presenceId);
+            crit.Add(expr);
+            Presence presence = crit.UniqueResult<Presence>();
+            session.Delete(presence);
+        }
+        public static void DeletePresence(Presence presence)
+        {
+            ISession session = NHibernateHttpModule.CurrentSession;
+            session.Delete(presence);
+        }
+        #endregion
+        #region PresenceCount
+        public static IList<PresenceCount> GetPresenceCount()
+        {
+            ISession session = NHibernateHttpModule.CurrentSession;
+            Season season = GetCurrentSeason();
+
+            ICriteria crit = session.CreateCriteria(typeof(PresenceCount));
+            ICriterion expr = Restrictions.Eq("SeasonId", season.SeasonId);
+            crit.Add(expr);
+
+            Order order = new Order("MemberId", true);
+            crit.AddOrder(order);
+            return crit.List<PresenceCount>();
+        }
+        #endregion
+        #region User
+        public static User GetUser(string username)
+        {
+            ISession session = NHibernateHttpModule.CurrentSession;
+            ICriteria crit = session.CreateCriteria(typeof(User));
+            crit.Add(Restrictions.Eq("Name", username));
+            User user = crit.UniqueResult<User>();
+            return user;
+        }
+        #endregion
+        #region Season
+        public static IList<Season> GetSeasonList()
+        {
+            ISession session = NHibernateHttpModule.CurrentSession;
+            ICriteria crit = session.CreateCriteria(typeof(Season));
+            Order order = new Order("StartDate", false);
+            crit.AddOrder(order);
+            return crit.List<Season>();
+        }
+        public static Season GetSeason(int seasonId)
+        {
+            ISession session = NHibernateHttpModule.CurrentSession;
+            ICriteria crit = session.CreateCriteria(typeof(Season));
+            ICriterion expr = Restrictions.Eq("SeasonId", seasonId);
+            crit.Add(expr);
+            return crit.UniqueResult<Season>();
+        }
+        public static Season InsertSeason(Season season)
+        {
+            ISession session = NHibernateHttpModule.CurrentSession;
+            session.Save(season);
+            return season;
+        }
+        public static void UpdateSeason(Season season)
+        {
+            ISession session = NHibernateHttpModule.CurrentSession;
+            session.Update(season);
+        }
+        public static void DeleteSeason(int seasonId)
+        {
+            ISession session = NHibernateHttpModule.CurrentSession;
+            // query obj
+            ICriteria crit = session.CreateCriteria(typeof(Season));
+            ICriterion expr = Restrictions.Eq("SeasonId", seasonId);
+            crit.Add(expr);
+            Season season = crit.UniqueResult<Season>();
+            session.Delete(season);
+        }
+        #endregion
+    }
+}
