@@ -9,5 +9,17 @@ namespace be.evtevik.aanwezigheden.db.Model
         public PresenceCount()
         {
         }
+
+        // NHibernate compares composite ids (MemberId, SeasonId) by value.
+        public override bool Equals(object obj)
+        {
+            var other = obj as PresenceCount;
+            return other != null && other.MemberId == MemberId && other.SeasonId == SeasonId;
+        }
+
+        public override int GetHashCode()
+        {
+            return MemberId * 397 ^ SeasonId;
+        }
     }
 }

@@ -23,5 +23,17 @@ namespace be.evtevik.SellaNex.Database.Objects
             get { return _PresenceCount; }
             set { _PresenceCount = value; }
         }
+
+        // NHibernate compares composite ids (MemberId, SeasonId) by value.
+        public override bool Equals(object obj)
+        {
+            PresenceCount other = obj as PresenceCount;
+            return other != null && other.MemberId == MemberId && other.SeasonId == SeasonId;
+        }
+
+        public override int GetHashCode()
+        {
+            return MemberId * 397 ^ SeasonId;
+        }
     }
 }

@@ -1,0 +1,1 @@
+<%@ Application Inherits="be.evtevik.aanwezigheden.web.Global" Language="C#" %>

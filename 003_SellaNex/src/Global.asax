@@ -1,0 +1,1 @@
+<%@ Application Inherits="be.evtevik.SellaNex.Global" Language="C#" %>
