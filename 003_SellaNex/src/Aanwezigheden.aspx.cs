@@ -101,6 +101,8 @@ namespace be.evtevik.SellaNex
                             try
                             {
                                 Log.Debug("Aanwezigheden.aspx -> Saving Presence record. i = " + i);
+                                // Mono's GridView updates only the row in edit mode.
+                                gvPresences.EditIndex = i;
                                 gvPresences.UpdateRow(i, false);
                             }
                             catch (Exception ex)
@@ -110,6 +112,7 @@ namespace be.evtevik.SellaNex
                                 lblError.Text = "Error! Sommige records zijn mogelijk niet opgeslagen.";
                             }
                         }
+                        gvPresences.EditIndex = -1;
                         trx.Commit();
                         lblError.Visible = true;
                         lblError.Text = "De wijzigingen zijn opgeslagen.";

@@ -132,6 +132,8 @@ namespace be.evtevik.aanwezigheden.web
                             Log.Debug(
                                 "Aanwezigheden.aspx -> Saving Presence record. i = " +
                                 i);
+                            // Mono's GridView updates only the row in edit mode.
+                            gvPresences.EditIndex = i;
                             gvPresences.UpdateRow(i, false);
                         }
                         catch (Exception ex)
@@ -146,6 +148,7 @@ namespace be.evtevik.aanwezigheden.web
                                 @"Error! Sommige records zijn mogelijk niet opgeslagen.";
                         }
                     }
+                    gvPresences.EditIndex = -1;
                     tx.Commit();
                     lblError.Visible = true;
                     lblError.Text = "De wijzigingen zijn opgeslagen.";

@@ -10,8 +10,28 @@ namespace be.evtevik.aanwezigheden.web
 {
     public class Seizoenen : System.Web.UI.Page
     {
+        private static readonly ILog Log = LogManager.GetLogger(typeof(Seizoenen));
+
         protected void Page_Load(object sender, EventArgs e)
         {
+        }
+
+        // DeleteSeason takes the season's id, where the data source would hand it a Season.
+        protected void gvSeasons_RowDeleting(object sender, GridViewDeleteEventArgs e)
+        {
+            e.Cancel = true;
+            var tx = SVFasadeImpl.BeginTransaction();
+            try
+            {
+                SVFasadeImpl.DeleteSeason((int)e.Keys["Id"]);
+                tx.Commit();
+            }
+            catch (Exception ex)
+            {
+                tx.Rollback();
+                Log.Error("Seizoenen.aspx -> Error deleting season.", ex);
+            }
+            ((GridView)sender).DataBind();
         }
     }
 }
