@@ -157,7 +157,7 @@ namespace be.evtevik.SellaNex
 
                     error = "Ongeldige geboortedatum.";
                 }
-                else {
+                else if ( error.Equals("") && !txtBirthDate.Text.Trim().Equals("") ) {
                     try {
                         DateTime.ParseExact(txtBirthDate.Text.Trim(), "dd/MM/yyyy", null);
                     } catch ( Exception ex ) {
