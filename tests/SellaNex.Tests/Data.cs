@@ -1,0 +1,105 @@
+using System;
+using System.Configuration;
+using System.IO;
+using System.Web;
+using System.Web.SessionState;
+using be.evtevik.SellaNex;
+using be.evtevik.SellaNex.Database.Objects;
+using be.evtevik.Tests;
+using NHibernate;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace be.evtevik.SellaNex.Tests
+{
+    /// <summary>
+    /// Test data, written through the app's own mappings. Every name starts with "Test ", and the first use
+    /// in a run removes what earlier runs left.
+    /// </summary>
+    internal static class Data
+    {
+        // Read before any test builds an HttpContext: Mono's System.Web then takes over the configuration.
+        public static readonly string SiteUrl = ConfigurationManager.AppSettings["SiteUrl"];
+
+        public static ISession Session { get { return NHibernateHttpModule.CurrentSession; } }
+
+        static Data()
+        {
+            Session.CreateSQLQuery(@"
+                CREATE TEMP TABLE TestEvent AS SELECT e.EventId, e.EventDetailId FROM Event e
+                    JOIN EventDetail d ON d.EventDetailId = e.EventDetailId WHERE d.Summary LIKE 'Test %';
+                DELETE FROM Presence WHERE MemberId IN (SELECT MemberId FROM Member WHERE Name LIKE 'Test %')
+                    OR EventInstanceId IN (SELECT Id FROM EventInstance WHERE EventId IN (SELECT EventId FROM TestEvent));
+                DELETE FROM Member WHERE Name LIKE 'Test %';
+                DELETE FROM EventInstance WHERE EventId IN (SELECT EventId FROM TestEvent);
+                DELETE FROM Event WHERE EventId IN (SELECT EventId FROM TestEvent);
+                DELETE FROM EventDetail WHERE Summary LIKE 'Test %';
+                DELETE FROM Category WHERE Name LIKE 'Test %';
+                DELETE FROM Season WHERE Name LIKE 'Test %';
+                DELETE FROM Users WHERE Name LIKE 'Test %';
+                DROP TABLE TestEvent;").ExecuteUpdate();
+        }
+
+        public static string Unique() { return "Test " + Guid.NewGuid().ToString("N").Substring(0, 8); }
+
+        public static T Save<T>(T entity)
+        {
+            using (var tx = Session.BeginTransaction())
+            {
+                Session.Save(entity);
+                tx.Commit();
+            }
+            return entity;
+        }
+
+        public static User User(bool admin) { return Save(new User { Name = Unique(), Password = "paswoord", Admin = admin }); }
+
+        public static Season Season(int year)
+        {
+            return Save(new Season { Name = "Test " + year, StartDate = new DateTime(year, 1, 1), EndDate = new DateTime(year, 12, 31, 23, 59, 59) });
+        }
+
+        public static Member Member()
+        {
+            return Save(new Member { Name = Unique(), Email = "lid@example.be", VWBNumber = "12345678", AccountNumber = "BE68 5390 0754 7034",
+                FamilyInsurance = "FAM-1", City = "Gent", BirthDate = new DateTime(1980, 4, 5) });
+        }
+
+        public static Category Category(int order) { return Save(new Category { Name = "Test rit", Color = "#123456", Order = order }); }
+
+        public static EventInstance Instance(DateTime start)
+        {
+            var detail = Save(new EventDetail { Summary = Unique() });
+            var evt = Save(new Event { EventDetail = detail, Category = Category(1) });
+            return Save(new EventInstance { Event = evt, StartDate = start, EndDate = start.AddHours(3) });
+        }
+
+        public static Presence Presence(Member member, EventInstance instance, bool present)
+        {
+            return Save(new Presence { Member = member, EventInstance = instance, Present = present, InClubClothes = true });
+        }
+
+        /// <summary>A client logged in as a new user, with the given season chosen in the master's drop-down.</summary>
+        public static WebFormsClient LoggedIn(bool admin, Season season = null)
+        {
+            var user = User(admin);
+            var client = new WebFormsClient(SiteUrl);
+            client.Login(user.Name, user.Password);
+            if (season != null) client.ChooseSeason("ctl00$ddlSeason", season.SeasonId);
+            return client;
+        }
+
+        /// <summary>Runs an action in a request whose session holds the season, as the master page leaves it.</summary>
+        public static void InSeason(Season season, Action action)
+        {
+            var context = new HttpContext(new HttpRequest("", "http://localhost/", ""), new HttpResponse(TextWriter.Null));
+            SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("test", new SessionStateItemCollection(),
+                new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
+            context.Session["season"] = season;
+            HttpContext.Current = context;
+            try { action(); }
+            finally { HttpContext.Current = null; }
+        }
+    }
+}
