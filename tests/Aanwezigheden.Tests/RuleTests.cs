@@ -3,6 +3,7 @@ using System.Linq;
 using be.evtevik.aanwezigheden.db.Fasade;
 using be.evtevik.aanwezigheden.db.Model;
 using NHibernate.Linq;
+using be.evtevik.Tests;
 using Xunit;
 
 namespace be.evtevik.aanwezigheden.Tests
@@ -72,7 +73,7 @@ namespace be.evtevik.aanwezigheden.Tests
             Data.Presence(member, last, false);
             Data.Presence(member, outside, true);
 
-            Data.InSeason(season, () =>
+            Request.InSeason(season, () =>
             {
                 Assert.Equal(new[] { first.Id, last.Id }, SVFasadeImpl.GetEventInstancesList().Select(i => i.Id).Where(new[] { first.Id, last.Id, outside.Id }.Contains));
                 Assert.Equal(new[] { first.Id, last.Id }, SVFasadeImpl.GetMemberPresenceList(member.Id).Select(p => p.EventInstance.Id));
@@ -91,7 +92,7 @@ namespace be.evtevik.aanwezigheden.Tests
             var kept = Data.Instance(new DateTime(2124, 5, 6));
             Data.Presence(Data.Member(), deleted, true);
 
-            Data.InSeason(season, () =>
+            Request.InSeason(season, () =>
             {
                 var ids = SVFasadeImpl.GetEventInstancesList().Select(i => i.Id).ToList();
                 Assert.Contains(kept.Id, ids);

@@ -1,8 +1,5 @@
 using System;
 using System.Configuration;
-using System.IO;
-using System.Web;
-using System.Web.SessionState;
 using be.evtevik.SellaNex;
 using be.evtevik.SellaNex.Database.Objects;
 using be.evtevik.Tests;
@@ -88,18 +85,6 @@ namespace be.evtevik.SellaNex.Tests
             client.Login(user.Name, user.Password);
             if (season != null) client.ChooseSeason("ctl00$ddlSeason", season.SeasonId);
             return client;
-        }
-
-        /// <summary>Runs an action in a request whose session holds the season, as the master page leaves it.</summary>
-        public static void InSeason(Season season, Action action)
-        {
-            var context = new HttpContext(new HttpRequest("", "http://localhost/", ""), new HttpResponse(TextWriter.Null));
-            SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("test", new SessionStateItemCollection(),
-                new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
-            context.Session["season"] = season;
-            HttpContext.Current = context;
-            try { action(); }
-            finally { HttpContext.Current = null; }
         }
     }
 }

@@ -3,6 +3,7 @@ using System.Linq;
 using be.evtevik.SellaNex.Database;
 using be.evtevik.SellaNex.Database.Objects;
 using NHibernate.Linq;
+using be.evtevik.Tests;
 using Xunit;
 
 namespace be.evtevik.SellaNex.Tests
@@ -72,7 +73,7 @@ namespace be.evtevik.SellaNex.Tests
             Data.Presence(member, last, false);
             Data.Presence(member, outside, true);
 
-            Data.InSeason(season, () =>
+            Request.InSeason(season, () =>
             {
                 Assert.Equal(new[] { first.Id, last.Id }, SVFasadeImpl.GetEventInstancesList().Select(i => i.Id).Where(new[] { first.Id, last.Id, outside.Id }.Contains));
                 Assert.Equal(new[] { first.Id, last.Id }, SVFasadeImpl.GetMemberPresenceList(member.MemberId).Select(p => p.EventInstance.Id));
