@@ -117,6 +117,7 @@ namespace be.evtevik.aanwezigheden.Tests
             admin.Get("LidDetail.aspx?mode=edit&id=" + member.Id);
             Assert.Equal(member.Name, admin.Fields()[M + "txtName"]);
             Assert.Contains("Aanwezigheden (1)", admin.Html);
+            Assert.NotNull(admin.Row(">Datum<"));
             Assert.Equal(new[] { "woensdag 4 maart 2105", instance.Event.Title, "Test rit", "Ja", "Ja", "Nee", "Nee" },
                 WebFormsClient.Cells(admin.Row(instance.Event.Title)));
             admin.PostBack(M + "mnuToolbar", "0", new Dictionary<string, string> { { M + "txtCity", "Brugge" } });

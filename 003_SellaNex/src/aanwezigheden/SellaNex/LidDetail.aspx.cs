@@ -250,7 +250,8 @@ namespace be.evtevik.SellaNex
             //<TableRow CssClass="headerRow"> --> Behoud enkel deze rij.
             TableRow header = tblPresences.Rows[0];
             tblPresences.Rows.Clear();
-            tblPresences.Rows.Add(header);
+            // Controls.Add: on Mono, Rows.Add skips a row that Rows.Clear() has just removed.
+            tblPresences.Controls.Add(header);
 
             // Lijst van aanwezgheden.
             try {

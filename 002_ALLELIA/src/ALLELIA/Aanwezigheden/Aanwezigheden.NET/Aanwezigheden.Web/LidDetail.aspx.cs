@@ -298,7 +298,8 @@ namespace be.evtevik.aanwezigheden.web
             IList<Presence> presencelist = new List<Presence>();
             TableRow headerrow = tblPresences.Rows[0];
             tblPresences.Rows.Clear();
-            tblPresences.Rows.Add(headerrow);
+            // Controls.Add: on Mono, Rows.Add skips a row that Rows.Clear() has just removed.
+            tblPresences.Controls.Add(headerrow);
             try
             {
                 presencelist = SVFasadeImpl.GetMemberPresenceList(member.Id);
