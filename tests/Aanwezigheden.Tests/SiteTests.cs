@@ -138,6 +138,7 @@ namespace be.evtevik.aanwezigheden.Tests
         {
             var member = Data.Member();
             Data.Presence(member, Data.Instance(new DateTime(2107, 1, 1)), true);
+            Data.Presence(member, Data.Instance(new DateTime(2107, 2, 1)), false);
             var admin = Data.LoggedIn(true);
             admin.Get("LidDetail.aspx?mode=edit&id=" + member.Id);
             Assert.Contains("showDeleteConfirmation(true)", admin.Html);

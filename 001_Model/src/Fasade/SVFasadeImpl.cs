@@ -83,7 +83,7 @@ namespace be.evtevik.aanwezigheden.db.Fasade
         {
             var ses = NHibernateHttpModule.CurrentSession;
 
-            var member = ses.Query<Member>().Fetch(x => x.Presences).First(x => x.Id == memberId);
+            var member = ses.Query<Member>().Where(x => x.Id == memberId).Fetch(x => x.Presences).ToList().First();
 
             foreach (var p in member.Presences)
             {
