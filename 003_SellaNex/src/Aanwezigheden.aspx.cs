@@ -29,7 +29,7 @@ namespace be.evtevik.SellaNex
             lblError.Text = "";
 
             Database.Objects.User user = (Database.Objects.User)Session["user"];
-            if (user == null) Response.Redirect("Default.aspx", false);
+            if (user == null) Response.Redirect("Default.aspx", true);
             if (user == null || !user.Admin)
             {
                 pnlToolbar.Visible = false;
@@ -61,7 +61,7 @@ namespace be.evtevik.SellaNex
         {
             string id = lbEventInstance.SelectedValue;
             Database.Objects.EventInstance eventInstance = null;
-            if (id.Equals("0"))
+            if (id.Equals("-1"))
             {
                 //Empty entry selected.
                 lblEventInstance.Text = "";
@@ -75,11 +75,12 @@ namespace be.evtevik.SellaNex
                 catch (Exception ex)
                 {
                     lblError.Text = "Er is een fout opgetreden bij het ophalen van de activiteit.  Gelieve de beheerder te contacteren als deze fout opnieuw voorkomt.";
+                    lblError.Visible = true;
                     Log.Error("Aanwezigheden.aspx -> Could not get EventInstance. id: " + id, ex);
                 }
 
                 if (eventInstance != null)
-                    lblEventInstance.Text = "<b>" + eventInstance.Event.EventDetail.Summary + "</b> (" + eventInstance.StartDate.ToString("dd/MM/yyyy HH:mm") + " - " + eventInstance.EndDate.ToString("dd/MM/yyyy HH:mm") + ") <span style=\"color: " + eventInstance.Event.Category.Color + ";\">" + eventInstance.Event.Category.Name + "</span>";
+                    lblEventInstance.Text = "<b>" + Server.HtmlEncode(eventInstance.Event.EventDetail.Summary) + "</b> (" + eventInstance.StartDate.ToString("dd/MM/yyyy HH:mm") + " - " + eventInstance.EndDate.ToString("dd/MM/yyyy HH:mm") + ") <span style=\"color: " + Server.HtmlEncode(eventInstance.Event.Category.Color) + ";\">" + Server.HtmlEncode(eventInstance.Event.Category.Name) + "</span>";
                 else
                     lblEventInstance.Text = "";
             }
@@ -114,8 +115,12 @@ namespace be.evtevik.SellaNex
                         }
                         gvPresences.EditIndex = -1;
                         trx.Commit();
-                        lblError.Visible = true;
-                        lblError.Text = "De wijzigingen zijn opgeslagen.";
+                        // A row that failed keeps its warning.
+                        if (!lblError.Visible)
+                        {
+                            lblError.Visible = true;
+                            lblError.Text = "De wijzigingen zijn opgeslagen.";
+                        }
                     }
                     catch (Exception ex)
                     {
@@ -162,12 +167,13 @@ namespace be.evtevik.SellaNex
                 {
                     lbEventInstance.SelectedValue = _eventInstanceId;
                     Database.Objects.EventInstance eventInstance = Database.SVFasadeImpl.GetEventInstance(int.Parse(_eventInstanceId));
-                    lblEventInstance.Text = "<b>" + eventInstance.Event.EventDetail.Summary + "</b> (" + eventInstance.StartDate.ToShortDateString() + " " + eventInstance.StartDate.ToShortTimeString() + " - " + eventInstance.EndDate.ToShortDateString() + " " + eventInstance.EndDate.ToShortTimeString() + ") <span style=\"color: " + eventInstance.Event.Category.Color + ";\">" + eventInstance.Event.Category.Name + "</span>";
+                    lblEventInstance.Text = "<b>" + Server.HtmlEncode(eventInstance.Event.EventDetail.Summary) + "</b> (" + eventInstance.StartDate.ToShortDateString() + " " + eventInstance.StartDate.ToShortTimeString() + " - " + eventInstance.EndDate.ToShortDateString() + " " + eventInstance.EndDate.ToShortTimeString() + ") <span style=\"color: " + Server.HtmlEncode(eventInstance.Event.Category.Color) + ";\">" + Server.HtmlEncode(eventInstance.Event.Category.Name) + "</span>";
                 }
             }
             catch (Exception ex)
             {
                 lblError.Text = "Er is een fout opgetreden bij het ophalen van de activiteiten.  Gelieve de beheerder te contacteren als deze fout opnieuw voorkomt.";
+                lblError.Visible = true;
                 Log.Error("Aanwezigheden.aspx -> Could not build list of events.", ex);
             }
         }

@@ -14,7 +14,7 @@ namespace be.evtevik.SellaNex
             lblError.Text = "";
 
             Database.Objects.User user = (Database.Objects.User)Session["user"];
-            if (user == null) Response.Redirect("Default.aspx", false);
+            if (user == null) Response.Redirect("Default.aspx", true);
         }
 
         protected void Page_LoadComplete(object sender, EventArgs e)
@@ -31,10 +31,10 @@ namespace be.evtevik.SellaNex
                     row.CssClass = ((i % 2) == 0 ? "interactiveEvenRow" : "interactiveOddRow");
 
                     System.Web.UI.WebControls.TableCell cellPresenceCount = new System.Web.UI.WebControls.TableCell {Text = eventInstance.PresenceCount.ToString(CultureInfo.InvariantCulture)};
-                    System.Web.UI.WebControls.TableCell cellSummary = new System.Web.UI.WebControls.TableCell {Text = eventInstance.Event.EventDetail.Summary};
+                    System.Web.UI.WebControls.TableCell cellSummary = new System.Web.UI.WebControls.TableCell {Text = Server.HtmlEncode(eventInstance.Event.EventDetail.Summary)};
                     System.Web.UI.WebControls.TableCell cellStartDate = new System.Web.UI.WebControls.TableCell {Text = eventInstance.StartDate.ToString("dd/MM/yyyy HH:mm")};
                     System.Web.UI.WebControls.TableCell cellEndDate = new System.Web.UI.WebControls.TableCell {Text = eventInstance.EndDate.ToString("dd/MM/yyyy HH:mm")};
-                    System.Web.UI.WebControls.TableCell cellCategory = new System.Web.UI.WebControls.TableCell {Text = eventInstance.Event.Category.Name, ForeColor = System.Drawing.ColorTranslator.FromHtml(eventInstance.Event.Category.Color)};
+                    System.Web.UI.WebControls.TableCell cellCategory = new System.Web.UI.WebControls.TableCell {Text = Server.HtmlEncode(eventInstance.Event.Category.Name), ForeColor = System.Drawing.ColorTranslator.FromHtml(eventInstance.Event.Category.Color)};
 
                     row.Cells.Add(cellPresenceCount);
                     row.Cells.Add(cellSummary);

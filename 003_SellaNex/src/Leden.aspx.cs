@@ -16,7 +16,7 @@ namespace be.evtevik.SellaNex
 {
     public partial class Leden : System.Web.UI.Page
     {
-        private static readonly ILog Log = LogManager.GetLogger(typeof(Default));
+        private static readonly ILog Log = LogManager.GetLogger(typeof(Leden));
 
         private User _user;
 
@@ -103,18 +103,18 @@ namespace be.evtevik.SellaNex
                         tblR.ID = "lid" + member.MemberId;
 
                         TableCell tCell0 = new TableCell(){Text = presenceList.First(pc=>pc.MemberId==member.MemberId).Count.ToString(CultureInfo.InvariantCulture)};
-                        TableCell tCell1 = new TableCell(){Text = member.VWBNumber};
-                        TableCell tCell2 = new TableCell(){Text = member.Name};
+                        TableCell tCell1 = new TableCell(){Text = Server.HtmlEncode(member.VWBNumber)};
+                        TableCell tCell2 = new TableCell(){Text = Server.HtmlEncode(member.Name)};
                         TableCell tCell3 = new TableCell(){Text = member.BirthDate.ToString("dd/MM/yyyy")};
-                        TableCell tCell4 = new TableCell(){Text = member.Email};
-                        TableCell tCell5 = new TableCell(){Text = member.Street};
-                        TableCell tCell6 = new TableCell(){Text = member.PostalCode};
-                        TableCell tCell7 = new TableCell(){Text = member.City};
-                        TableCell tCell8 = new TableCell(){Text = member.HomePhone};
-                        TableCell tCell9 = new TableCell(){Text = member.Gsm};
-                        TableCell tCell10 = new TableCell(){Text = member.WorkPhone};
-                        TableCell tCell11 = new TableCell(){Text = member.AccountNumber};
-                        TableCell tCell12 = new TableCell(){Text = member.FamilyInsurance};
+                        TableCell tCell4 = new TableCell(){Text = Server.HtmlEncode(member.Email)};
+                        TableCell tCell5 = new TableCell(){Text = Server.HtmlEncode(member.Street)};
+                        TableCell tCell6 = new TableCell(){Text = Server.HtmlEncode(member.PostalCode)};
+                        TableCell tCell7 = new TableCell(){Text = Server.HtmlEncode(member.City)};
+                        TableCell tCell8 = new TableCell(){Text = Server.HtmlEncode(member.HomePhone)};
+                        TableCell tCell9 = new TableCell(){Text = Server.HtmlEncode(member.Gsm)};
+                        TableCell tCell10 = new TableCell(){Text = Server.HtmlEncode(member.WorkPhone)};
+                        TableCell tCell11 = new TableCell(){Text = Server.HtmlEncode(member.AccountNumber)};
+                        TableCell tCell12 = new TableCell(){Text = Server.HtmlEncode(member.FamilyInsurance)};
 
                         tblR.CssClass = (i % 2 == 0) ? "interactiveEvenRow" : "interactiveOddRow";
                         tblR.Controls.Add(tCell0);

@@ -1,6 +1,7 @@
 <%@ Page Title="Seizoenen" Language="C#" MasterPageFile="~/SiteMaster.master" AutoEventWireup="true" Inherits="be.evtevik.SellaNex.Seizoenen" %>
 <asp:Content ID="BodyContent" runat="server" ContentPlaceHolderID="MainContent">
     <h2>Seizoenen</h2>
+    <asp:Label ID="lblError" runat="server" ForeColor="Red" EnableViewState="false" />
     <asp:GridView ID="gvSeasons" runat="server" DataSourceID="odsSeasons" AutoGenerateColumns="false" DataKeyNames="SeasonId"
         OnRowDeleting="gvSeasons_RowDeleting">
         <Columns>

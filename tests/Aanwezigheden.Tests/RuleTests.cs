@@ -82,6 +82,8 @@ namespace be.evtevik.aanwezigheden.Tests
                 Assert.Equal(0, counts.Single(c => c.MemberId == idle.Id).Count);
                 Assert.All(counts, c => Assert.Equal(season.Id, c.SeasonId));
             });
+            // A session without a season yet sees every season.
+            Request.InSeason(null, () => Assert.Contains(outside.Id, SVFasadeImpl.GetEventInstancesList().Select(i => i.Id)));
         }
 
         [Fact]

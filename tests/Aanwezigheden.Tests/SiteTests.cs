@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
 using be.evtevik.aanwezigheden.db.Model;
 using be.evtevik.Tests;
 using NHibernate.Linq;
@@ -54,6 +55,8 @@ namespace be.evtevik.aanwezigheden.Tests
         {
             var season = Data.Season(2103);
             var member = Data.Member();
+            member.Street = "Kerkstraat 1 <bus 2>";
+            Data.Save(member);
             Data.Presence(member, Data.Instance(new DateTime(2103, 5, 1)), true);
             Data.Presence(member, Data.Instance(new DateTime(2103, 6, 1)), false);
             Data.Presence(member, Data.Instance(new DateTime(2104, 5, 1)), true);
@@ -61,7 +64,7 @@ namespace be.evtevik.aanwezigheden.Tests
             var admin = Data.LoggedIn(true, season);
             admin.Get("leden.aspx");
             var row = admin.Row("showDetail(" + member.Id + ")");
-            Assert.Equal(new[] { "1", "12345678", member.Name, "05/04/1980", "lid@example.be", "", "", "Gent", "", "", "", "BE68 5390 0754 7034", "FAM-1" },
+            Assert.Equal(new[] { "1", "12345678", member.Name, "05/04/1980", "lid@example.be", "Kerkstraat 1 <bus 2>", "", "Gent", "", "", "", "BE68 5390 0754 7034", "FAM-1" },
                 WebFormsClient.Cells(row));
             Assert.Contains("LidDetail.aspx?mode=new", admin.Html);
 
@@ -85,6 +88,7 @@ namespace be.evtevik.aanwezigheden.Tests
             foreach (var mistake in new[] {
                 new[] { "txtEmail", "", "Gelieve een email adres op te geven." },
                 new[] { "txtVWBNumber", "1234", "Ongeldig VWB-nummer." },
+                new[] { "txtPostalcode", "B-9000 Gent", "Er is een fout opgetreden bij het opslaan van het lid. Gelieve de beheerder te contacteren als deze fout opnieuw voorkomt." },
                 new[] { "txtBirthDate", "1/2/1990", "Ongeldige geboortedatum." },
                 new[] { "txtBirthDate", "31/02/1990", "Ongeldige geboortedatum. Gelieve het volgende formaat te gebruiken DD/MM/YYYY." } })
             {
@@ -95,6 +99,7 @@ namespace be.evtevik.aanwezigheden.Tests
                 Assert.Contains(">" + mistake[2] + "<", admin.Html);
             }
             input[M + "txtBirthDate"] = "28/02/1990";
+            input[M + "txtPostalcode"] = "9000";
             admin.PostBack(M + "mnuToolbar", "0", input);
             Assert.Equal("leden.aspx", admin.Page);
             Assert.Equal(new DateTime(1990, 2, 28), Data.Session.Query<Member>().Single(m => m.Name == name).BirthDate);
@@ -120,7 +125,9 @@ namespace be.evtevik.aanwezigheden.Tests
             Assert.NotNull(admin.Row(">Datum<"));
             Assert.Equal(new[] { "woensdag 4 maart 2105", instance.Event.Title, "Test rit", "Ja", "Ja", "Nee", "Nee" },
                 WebFormsClient.Cells(admin.Row(instance.Event.Title)));
-            admin.PostBack(M + "mnuToolbar", "0", new Dictionary<string, string> { { M + "txtCity", "Brugge" } });
+            admin.PostBack(M + "mnuToolbar", "0", new Dictionary<string, string> { { M + "txtPostalcode", "B-9000 Gent" } });
+            Assert.Contains("Er is een fout opgetreden bij het opslaan van het lid.", admin.Html);
+            admin.PostBack(M + "mnuToolbar", "0", new Dictionary<string, string> { { M + "txtCity", "Brugge" }, { M + "txtPostalcode", "9000" } });
             Assert.Equal("leden.aspx", admin.Page);
             Data.Session.Clear();
             Assert.Equal("Brugge", Data.Session.Get<Member>(member.Id).City);
@@ -140,6 +147,11 @@ namespace be.evtevik.aanwezigheden.Tests
             Data.Presence(member, Data.Instance(new DateTime(2107, 1, 1)), true);
             Data.Presence(member, Data.Instance(new DateTime(2107, 2, 1)), false);
             var admin = Data.LoggedIn(true);
+            var user = Data.LoggedIn(false);
+            user.Get("LidDetail.aspx?mode=edit&id=" + member.Id);
+            user.PostBack(M + "lbtnContinueDelete");
+            Data.Session.Clear();
+            Assert.NotNull(Data.Session.Get<Member>(member.Id));
             admin.Get("LidDetail.aspx?mode=edit&id=" + member.Id);
             Assert.Contains("showDeleteConfirmation(true)", admin.Html);
             admin.PostBack(M + "lbtnContinueDelete");
@@ -154,6 +166,8 @@ namespace be.evtevik.aanwezigheden.Tests
         {
             var season = Data.Season(2108);
             var instance = Data.Instance(new DateTime(2108, 7, 8, 9, 30, 0));
+            instance.Event.Title += " <Gent>";
+            Data.Save(instance.Event);
             Data.Presence(Data.Member(), instance, true);
             Data.Presence(Data.Member(), instance, false);
             var deleted = Data.Instance(new DateTime(2108, 7, 9), true);
@@ -176,10 +190,17 @@ namespace be.evtevik.aanwezigheden.Tests
             var absent = Data.Member();
             var present = Data.Member();
             Data.Presence(present, instance, true);
+            instance.Event.Title += " <Gent>";
+            Data.Save(instance.Event);
+            var anonymous = new WebFormsClient(Data.SiteUrl);
+            anonymous.Get("Default.aspx");
+            anonymous.ChooseSeason("ctl00$DdlSeason", season.Id);
+            Assert.DoesNotContain(present.Name, anonymous.Unfollowed("Aanwezigheden.aspx?id=" + instance.Id));
 
             var admin = Data.LoggedIn(true, season);
             admin.Get("Aanwezigheden.aspx?id=" + instance.Id);
             Assert.Equal(instance.Id.ToString(), admin.Fields()[M + "lbEventInstance"]);
+            Assert.Contains("<b>" + WebUtility.HtmlEncode(instance.Event.Title) + "</b>", admin.Html);
             var absentRow = CheckBoxName(admin.Row(">" + absent.Name + "<"));
             var presentRow = CheckBoxName(admin.Row(">" + present.Name + "<"));
             admin.PostBack(M + "mnuToolbar", "0", new Dictionary<string, string> {
@@ -191,6 +212,11 @@ namespace be.evtevik.aanwezigheden.Tests
             var saved = Data.Session.Query<Presence>().Where(p => p.EventInstance.Id == instance.Id).ToList();
             Assert.Equal(absent.Id, saved.Single().Member.Id);
             Assert.True(saved[0].Present && saved[0].Helmet && !saved[0].Clothes && !saved[0].Stop);
+            // A presence removed behind the page's back fails its row; the others are saved and the warning stays.
+            Data.Session.Delete(saved[0]);
+            Data.Session.Flush();
+            admin.PostBack(M + "mnuToolbar", "0", new Dictionary<string, string> { { absentRow + "cbPresentOnStop", "on" } });
+            Assert.Contains("Error! Sommige records zijn mogelijk niet opgeslagen.", admin.Html);
 
             var user = Data.LoggedIn(false, season);
             user.Get("Aanwezigheden.aspx?id=" + instance.Id);

@@ -14,6 +14,7 @@ namespace be.evtevik.Tests
     public class WebFormsClient
     {
         public const string Main = "ctl00$MainContent$";
+        private readonly CookieContainer _cookies = new CookieContainer();
         private readonly HttpClient _http;
 
         public string Html { get; private set; }
@@ -21,7 +22,7 @@ namespace be.evtevik.Tests
 
         public WebFormsClient(string siteUrl)
         {
-            _http = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer() }) { BaseAddress = new Uri(siteUrl) };
+            _http = new HttpClient(new HttpClientHandler { CookieContainer = _cookies }) { BaseAddress = new Uri(siteUrl) };
         }
 
         public string Page { get { return Url.AbsolutePath.TrimStart('/'); } }
@@ -63,6 +64,13 @@ namespace be.evtevik.Tests
         public void ChooseSeason(string dropDown, int seasonId)
         {
             PostBack(dropDown, "", new Dictionary<string, string> { { dropDown, seasonId.ToString() } });
+        }
+
+        /// <summary>The body that this session gets for a page, without following its redirect.</summary>
+        public string Unfollowed(string path)
+        {
+            using (var http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false, CookieContainer = _cookies }) { BaseAddress = _http.BaseAddress })
+                return http.GetAsync(path).Result.Content.ReadAsStringAsync().Result;
         }
 
         /// <summary>The values that the form would post: inputs with their values, checked boxes, selected options.</summary>

@@ -77,9 +77,15 @@ namespace be.evtevik.aanwezigheden.db.Fasade
                 try
                 {
                     session.Flush();
+                }
+                catch (Exception ex)
+                {
+                    Log.Error("NHibernateHttpModule -> error flushing the session at the end of the request.", ex);
+                }
+                finally
+                {
                     session.Close();
                 }
-                catch { }
             }
 
             context.Items[Key] = null;

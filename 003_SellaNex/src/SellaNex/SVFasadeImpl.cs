@@ -14,7 +14,8 @@ namespace be.evtevik.SellaNex.Database
         {
             try
             {
-                return (Season)HttpContext.Current.Session["season"];
+                // No season in the session yet: the default below.
+                return (Season)HttpContext.Current.Session["season"] ?? throw new InvalidOperationException("No season in the session.");
             }
             catch (Exception)
             {

@@ -36,7 +36,7 @@ namespace be.evtevik.aanwezigheden.web
             var user = (User)Session["user"];
             if (user == null)
             {
-                Response.Redirect("Default.aspx", false);
+                Response.Redirect("Default.aspx", true);
             }
             if (user == null || !user.IsAdmin)
             {
@@ -76,7 +76,7 @@ namespace be.evtevik.aanwezigheden.web
         {
             string selectedValue = lbEventInstance.SelectedValue;
             EventInstance eventInstance = null;
-            if (selectedValue.Equals("0"))
+            if (selectedValue.Equals("-1"))
             {
                 lblEventInstance.Text = "";
                 return;
@@ -91,6 +91,7 @@ namespace be.evtevik.aanwezigheden.web
                 lblError.Text = "Er is een fout opgetreden bij het ophalen "
                                 + "van de activiteit.  Gelieve de beheerder te "
                                 + "contacteren als deze fout opnieuw voorkomt.";
+                lblError.Visible = true;
                 Log.Error(
                     "Aanwezigheden.aspx -> Could not get EventInstance. id: " +
                     selectedValue,
@@ -99,7 +100,7 @@ namespace be.evtevik.aanwezigheden.web
             if (eventInstance != null)
             {
                 lblEventInstance.Text = string.Format(
-                    "<b>{0}</b> ({1} - {2}) <span style=\"color: {3};\">{4}</span>", eventInstance.Event.Title, eventInstance.StartDate.ToString("dd/MM/yyyy HH:mm"), eventInstance.EndDate.ToString("dd/MM/yyyy HH:mm"), eventInstance.Event.Category.Color, eventInstance.Event.Category.Name);
+                    "<b>{0}</b> ({1} - {2}) <span style=\"color: {3};\">{4}</span>", Server.HtmlEncode(eventInstance.Event.Title), eventInstance.StartDate.ToString("dd/MM/yyyy HH:mm"), eventInstance.EndDate.ToString("dd/MM/yyyy HH:mm"), Server.HtmlEncode(eventInstance.Event.Category.Color), Server.HtmlEncode(eventInstance.Event.Category.Name));
             }
             else
             {
@@ -150,8 +151,12 @@ namespace be.evtevik.aanwezigheden.web
                     }
                     gvPresences.EditIndex = -1;
                     tx.Commit();
-                    lblError.Visible = true;
-                    lblError.Text = "De wijzigingen zijn opgeslagen.";
+                    // A row that failed keeps its warning.
+                    if (!lblError.Visible)
+                    {
+                        lblError.Visible = true;
+                        lblError.Text = "De wijzigingen zijn opgeslagen.";
+                    }
                 }
                 catch (Exception ex)
                 {
@@ -210,18 +215,19 @@ namespace be.evtevik.aanwezigheden.web
                     lblEventInstance.Text = string
                         .Format(
                             "<b>{0}</b> ({1} {2} - {3} {4}) <span style=\"color: {5};\">{6}</span>",
-                            eventInstance.Event.Title,
+                            Server.HtmlEncode(eventInstance.Event.Title),
                             eventInstance.StartDate.ToShortDateString(),
                             eventInstance.StartDate.ToShortTimeString(),
                             eventInstance.EndDate.ToShortDateString(),
                             eventInstance.EndDate.ToShortTimeString(),
-                            eventInstance.Event.Category.Color,
-                            eventInstance.Event.Category.Name
+                            Server.HtmlEncode(eventInstance.Event.Category.Color),
+                            Server.HtmlEncode(eventInstance.Event.Category.Name)
                             );
                 }
             }
             catch (Exception ex)
             {
+                lblError.Visible = true;
                 lblError.Text =
                     @"Er is een fout opgetreden bij het ophalen van de activiteiten.  Gelieve de beheerder te contacteren als deze fout opnieuw voorkomt.";
                 Log.Error(

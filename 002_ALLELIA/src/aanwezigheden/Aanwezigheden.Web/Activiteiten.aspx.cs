@@ -56,7 +56,7 @@ namespace be.evtevik.aanwezigheden.web
                     };
                     var tableCell2 = new TableCell
                     {
-                        Text = memberPresenceCount.Event.Title
+                        Text = Server.HtmlEncode(memberPresenceCount.Event.Title)
                     };
                     var tableCell3 = new TableCell
                     {
@@ -71,7 +71,7 @@ namespace be.evtevik.aanwezigheden.web
                     };
                     var tableCell5 = new TableCell
                     {
-                        Text = memberPresenceCount.Event.Category.Name,
+                        Text = Server.HtmlEncode(memberPresenceCount.Event.Category.Name),
                         ForeColor =
                             ColorTranslator.FromHtml(
                                 memberPresenceCount.Event.Category.Color)

@@ -11,7 +11,7 @@ namespace be.evtevik.aanwezigheden.web
     public class Leden : System.Web.UI.Page
     {
         private static readonly log4net.ILog Log =
-            log4net.LogManager.GetLogger(typeof(Default));
+            log4net.LogManager.GetLogger(typeof(Leden));
 
         private User _user;
 
@@ -132,11 +132,11 @@ namespace be.evtevik.aanwezigheden.web
                         };
                         var tableCell2 = new TableCell()
                         {
-                            Text = member.VWBNumber
+                            Text = Server.HtmlEncode(member.VWBNumber)
                         };
                         var tableCell3 = new TableCell()
                         {
-                            Text = member.Name
+                            Text = Server.HtmlEncode(member.Name)
                         };
                         var tableCell4 = new TableCell()
                         {
@@ -146,40 +146,40 @@ namespace be.evtevik.aanwezigheden.web
                         };
                         var tableCell5 = new TableCell()
                         {
-                            Text = member.Email
+                            Text = Server.HtmlEncode(member.Email)
                         };
                         var tableCell6 = new TableCell()
                         {
-                            Text = member.Street
+                            Text = Server.HtmlEncode(member.Street)
                         };
                         var tableCell7 = new TableCell()
                         {
-                            Text = member.PostalCode
+                            Text = Server.HtmlEncode(member.PostalCode)
                         };
                         var tableCell8 = new TableCell()
                         {
-                            Text = member.City
+                            Text = Server.HtmlEncode(member.City)
                         };
                         var tableCell9 = new TableCell()
                         {
-                            Text = member.Phone
+                            Text = Server.HtmlEncode(member.Phone)
                         };
                         var tableCell10 = new TableCell()
                         {
-                            Text = member.Gsm
+                            Text = Server.HtmlEncode(member.Gsm)
                         };
                         var tableCell11 = new TableCell()
                         {
-                            Text = member.WorkPhone
+                            Text = Server.HtmlEncode(member.WorkPhone)
                         };
                         var tableCell12 = new TableCell()
                         {
                             Text =
-                                member.AccountNumber
+                                Server.HtmlEncode(member.AccountNumber)
                         };
                         var tableCell13 = new TableCell()
                         {
-                            Text = member.Insurance
+                            Text = Server.HtmlEncode(member.Insurance)
                         };
 
                         tableRow.CssClass =

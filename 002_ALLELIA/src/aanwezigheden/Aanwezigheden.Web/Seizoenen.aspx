@@ -1,6 +1,7 @@
 <%@ Page Title="Seizoenen" Language="C#" MasterPageFile="~/Site.Master" AutoEventWireup="true" Inherits="be.evtevik.aanwezigheden.web.Seizoenen" %>
 <asp:Content ID="BodyContent" runat="server" ContentPlaceHolderID="MainContent">
     <h2>Seizoenen</h2>
+    <asp:Label ID="lblError" runat="server" ForeColor="Red" EnableViewState="false" />
     <asp:GridView ID="gvSeasons" runat="server" DataSourceID="odsSeasons" AutoGenerateColumns="false" DataKeyNames="Id"
         OnRowDeleting="gvSeasons_RowDeleting">
         <Columns>

@@ -73,7 +73,7 @@ namespace be.evtevik.SellaNex
                     }
 
                 }
-                else if ( _mode.Equals("edit") && _memberId >= 0 ) {
+                else if ( _mode.Equals("edit") && _memberId > 0 ) {
                     //wijzig lid.
                     lblHeading.Text = "Wijzig lid.";
                     if ( _user.Admin ) {
@@ -136,6 +136,12 @@ namespace be.evtevik.SellaNex
             Member member = null;
             String error = "";
 
+            // alleen een admin mag een lid opslaan.
+            if ( _user == null || !_user.Admin ) {
+                Log.Warn("LidDetail.aspx -> Unauthorized save.");
+                return;
+            }
+
             // Add/Update member
             if ( e.Item.Value.Equals("Save") ) {
                 #region Save/Add member
@@ -148,7 +154,7 @@ namespace be.evtevik.SellaNex
                 }
 
                 if ( error.Equals("") && !txtVWBNumber.Text.Trim().Equals("") &&
-                    !Regex.IsMatch(txtVWBNumber.Text.Trim(), @"[0-9]{8}")) {
+                    !Regex.IsMatch(txtVWBNumber.Text.Trim(), @"^[0-9]{8}$")) {
                     error = "Ongeldig VWB-nummer.";
                 }
 
@@ -210,6 +216,7 @@ namespace be.evtevik.SellaNex
                                 } catch ( Exception ex ) {
                                     if ( transaction.IsActive ) transaction.Rollback();
                                     Log.Error("LidDetail.aspx -> Error inserting member.", ex);
+                                    error = "Er is een fout opgetreden bij het opslaan van het lid. Gelieve de beheerder te contacteren als deze fout opnieuw voorkomt.";
                                 }
                             }
                         }
@@ -223,6 +230,7 @@ namespace be.evtevik.SellaNex
                                 } catch ( Exception ex ) {
                                     if ( transaction.IsActive ) transaction.Rollback();
                                     Log.Error("LidDetail.aspx -> Error updating member.", ex);
+                                    error = "Er is een fout opgetreden bij het opslaan van het lid. Gelieve de beheerder te contacteren als deze fout opnieuw voorkomt.";
                                 }
                             }
                         }
@@ -272,10 +280,10 @@ namespace be.evtevik.SellaNex
                     Text = presence.EventInstance.StartDate.ToLongDateString()
                 };
                 TableCell summary = new TableCell() {
-                    Text = presence.EventInstance.Event.EventDetail.Summary
+                    Text = Server.HtmlEncode(presence.EventInstance.Event.EventDetail.Summary)
                 };
                 TableCell category = new TableCell() {
-                    Text = presence.EventInstance.Event.Category.Name,
+                    Text = Server.HtmlEncode(presence.EventInstance.Event.Category.Name),
                     ForeColor = System.Drawing.ColorTranslator.FromHtml(presence.EventInstance.Event.Category.Color)
                 };
                 TableCell present = new TableCell() {
@@ -324,6 +332,12 @@ namespace be.evtevik.SellaNex
         {
             string error = "";
 
+            // alleen een admin mag een lid verwijderen.
+            if ( _user == null || !_user.Admin ) {
+                Log.Warn("LidDetail.aspx -> Unauthorized delete.");
+                return;
+            }
+
             // Get the member id.
             int memberId = -1;
             try {
@@ -333,7 +347,11 @@ namespace be.evtevik.SellaNex
                 error = "Kan het lid niet vinden.";
             }
 
-            if ( !error.Trim().Equals("") ) return;
+            if ( !error.Trim().Equals("") ) {
+                lblError.Text = error;
+                lblError.Visible = true;
+                return;
+            }
 
             ITransaction transaction = null;
             try {
@@ -344,6 +362,9 @@ namespace be.evtevik.SellaNex
                 if ( transaction != null && transaction.IsActive )
                     transaction.Rollback();
                 Log.Error("LidDetail.aspx -> Error deleting member.", ex);
+                lblError.Text = "Er is een fout opgetreden bij het verwijderen van het lid. Gelieve de beheerder te contacteren als deze fout opnieuw voorkomt.";
+                lblError.Visible = true;
+                return;
             } finally {
                 if ( transaction != null ) transaction.Dispose();
             }
@@ -354,6 +375,8 @@ namespace be.evtevik.SellaNex
 
         protected void masterPage_SeasonChanged(object sender, EventArgs e)
         {
+            // een nieuw lid heeft nog geen aanwezigheden.
+            if ( lblMemberId.Text.Trim().Equals("") ) return;
             Member member = new Member();
             try {
                 member = SVFasadeImpl.GetMember(int.Parse(lblMemberId.Text.Trim()));

@@ -71,8 +71,11 @@ namespace be.evtevik.SellaNex
             if ( session != null ) {
                 try {
                     session.Flush();
+                } catch ( Exception ex ) {
+                    Log.Error("NHibernateHttpModule -> error flushing the session at the end of the request.", ex);
+                } finally {
                     session.Close();
-                } catch { }
+                }
             }
 
             ctx.Items[Key] = null;

@@ -15,6 +15,8 @@ namespace be.evtevik.SellaNex
     {
         private static readonly ILog Log = LogManager.GetLogger(typeof(Seizoenen));
 
+        protected Label lblError;
+
         protected void Page_Load(object sender, EventArgs e)
         {
         }
@@ -30,6 +32,7 @@ namespace be.evtevik.SellaNex
             } catch ( Exception ex ) {
                 transaction.Rollback();
                 Log.Error("Seizoenen.aspx -> Error deleting season.", ex);
+                lblError.Text = "Het seizoen kon niet verwijderd worden.";
             }
             ((GridView)sender).DataBind();
         }

@@ -75,11 +75,12 @@ namespace be.evtevik.SellaNex
 
         protected void ddlSeason_SelectedIndexChanged(object sender, EventArgs e)
         {
-            // vewijdere het vorige seizoen.
-            Session.Remove("season");
-            // stel het nieuwe seizoen in.
             try {
-                Session.Add("season", SVFasadeImpl.GetSeason(int.Parse(ddlSeason.SelectedValue)));
+                Season season = SVFasadeImpl.GetSeason(int.Parse(ddlSeason.SelectedValue));
+                // vewijdere het vorige seizoen.
+                Session.Remove("season");
+                // stel het nieuwe seizoen in.
+                Session.Add("season", season);
 
                 if ( OnSeasonChanged != null ) {
                     OnSeasonChanged(sender, e);

@@ -84,7 +84,7 @@ namespace be.evtevik.aanwezigheden.web
                 }
             }
             // Edit member.
-            else if (_mode.Equals("edit") && _memberId >= 0)
+            else if (_mode.Equals("edit") && _memberId > 0)
             {
                 lblHeading.Text = "Wijzig lid.";
 
@@ -153,6 +153,13 @@ namespace be.evtevik.aanwezigheden.web
             Member member = null;
             string error = "";
 
+            // Only admins save members.
+            if (_user == null || !_user.IsAdmin)
+            {
+                Log.Warn("LidDetail.aspx -> Unauthorized save.");
+                return;
+            }
+
             // Save menu item clicked.
             if (e.Item.Value.Equals("Save"))
             {
@@ -167,7 +174,7 @@ namespace be.evtevik.aanwezigheden.web
                     error = "Gelieve een email adres op te geven.";
                 }
 
-                if (error.Equals("") && !txtVWBNumber.Text.Trim().Equals("") && !Regex.IsMatch(txtVWBNumber.Text.Trim(), @"[0-9]{8}"))
+                if (error.Equals("") && !txtVWBNumber.Text.Trim().Equals("") && !Regex.IsMatch(txtVWBNumber.Text.Trim(), @"^[0-9]{8}$"))
                 {
                     error = "Ongeldig VWB-nummer.";
                 }
@@ -252,6 +259,7 @@ namespace be.evtevik.aanwezigheden.web
                                         tx.Rollback();
                                     }
                                     Log.Error("LidDetail.aspx -> Error inserting member.", ex);
+                                    error = "Er is een fout opgetreden bij het opslaan van het lid. Gelieve de beheerder te contacteren als deze fout opnieuw voorkomt.";
                                 }
                             }
                         }
@@ -273,6 +281,7 @@ namespace be.evtevik.aanwezigheden.web
                                         tx.Rollback();
                                     }
                                     Log.Error("LidDetail.aspx -> Error updating member.", ex);
+                                    error = "Er is een fout opgetreden bij het opslaan van het lid. Gelieve de beheerder te contacteren als deze fout opnieuw voorkomt.";
                                 }
                             }
                         }
@@ -317,8 +326,8 @@ namespace be.evtevik.aanwezigheden.web
                 Presence p = presencelist.ElementAt(i);
                 TableRow row = new TableRow();
                 TableCell cell1 = new TableCell() { Text = p.EventInstance.StartDate.ToLongDateString() };
-                TableCell cell2 = new TableCell() { Text = p.EventInstance.Event.Title };
-                TableCell cell3 = new TableCell() { Text = p.EventInstance.Event.Category.Name, ForeColor = ColorTranslator.FromHtml(p.EventInstance.Event.Category.Color) };
+                TableCell cell2 = new TableCell() { Text = Server.HtmlEncode(p.EventInstance.Event.Title) };
+                TableCell cell3 = new TableCell() { Text = Server.HtmlEncode(p.EventInstance.Event.Category.Name), ForeColor = ColorTranslator.FromHtml(p.EventInstance.Event.Category.Color) };
                 TableCell cell4 = new TableCell() { Text = boolToText(p.Present), ForeColor = boolToColor(p.Present) };
                 TableCell cell5 = new TableCell() { Text = boolToText(p.Clothes), ForeColor = boolToColor(p.Clothes) };
                 TableCell cell6 = new TableCell() { Text = boolToText(p.Helmet), ForeColor = boolToColor(p.Helmet) };
@@ -358,6 +367,13 @@ namespace be.evtevik.aanwezigheden.web
             string error = "";
             int id = -1;
 
+            // Only admins delete members.
+            if (_user == null || !_user.IsAdmin)
+            {
+                Log.Warn("LidDetail.aspx -> Unauthorized delete.");
+                return;
+            }
+
             try
             {
                 id = int.Parse(lblMemberId.Text.Trim());
@@ -370,6 +386,8 @@ namespace be.evtevik.aanwezigheden.web
 
             if (!error.Trim().Equals(""))
             {
+                lblError.Text = error;
+                lblError.Visible = true;
                 return;
             }
 
@@ -385,6 +403,7 @@ namespace be.evtevik.aanwezigheden.web
                 if (tx != null && tx.IsActive)
                     tx.Rollback();
                 Log.Error("LidDetail.aspx -> Error deleting member.", ex);
+                error = "Er is een fout opgetreden bij het verwijderen van het lid. Gelieve de beheerder te contacteren als deze fout opnieuw voorkomt.";
             }
             finally
             {
@@ -397,11 +416,19 @@ namespace be.evtevik.aanwezigheden.web
                 lblError.Text = error;
                 lblError.Visible = true;
             }
-            Response.Redirect("leden.aspx", false);
+            else
+            {
+                Response.Redirect("leden.aspx", false);
+            }
         }
         
         protected void masterPage_SeasonChanged(object sender, EventArgs e)
         {
+            // A new member has no presences yet.
+            if (lblMemberId.Text.Trim().Equals(""))
+            {
+                return;
+            }
             Member member = new Member();
             try
             {

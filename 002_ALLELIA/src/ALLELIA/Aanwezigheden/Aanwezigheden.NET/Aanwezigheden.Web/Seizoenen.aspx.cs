@@ -12,6 +12,8 @@ namespace be.evtevik.aanwezigheden.web
     {
         private static readonly ILog Log = LogManager.GetLogger(typeof(Seizoenen));
 
+        protected Label lblError;
+
         protected void Page_Load(object sender, EventArgs e)
         {
         }
@@ -30,6 +32,7 @@ namespace be.evtevik.aanwezigheden.web
             {
                 tx.Rollback();
                 Log.Error("Seizoenen.aspx -> Error deleting season.", ex);
+                lblError.Text = "Het seizoen kon niet verwijderd worden.";
             }
             ((GridView)sender).DataBind();
         }

@@ -72,10 +72,11 @@ namespace be.evtevik.aanwezigheden.web
 
         protected void ddlSeason_SelectedIndexChanged(object sender, EventArgs e)
         {
-            Session.Remove("season");
             try
             {
-                Session.Add("season", SVFasadeImpl.GetSeason(int.Parse(DdlSeason.SelectedValue)));
+                Season season = SVFasadeImpl.GetSeason(int.Parse(DdlSeason.SelectedValue));
+                Session.Remove("season");
+                Session.Add("season", season);
 
                 if (OnSeasonChanged != null)
                 {
