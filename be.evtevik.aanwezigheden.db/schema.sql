@@ -1,4 +1,4 @@
--- Database schema of Aanwezigheden (001_Model), created by start.sh and test.sh when missing.
+-- Database schema of Aanwezigheden (be.evtevik.aanwezigheden.db), created by start.sh and test.sh when missing.
 CREATE TABLE IF NOT EXISTS Users (
     Id serial PRIMARY KEY,
     Name varchar(50) NOT NULL UNIQUE,
