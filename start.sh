@@ -6,7 +6,7 @@ set -euo pipefail
 cd "$(dirname "$0")"
 ROOT=$PWD
 RUN=$ROOT/.run
-APPS="aanwezigheden:8081:9081:002_ALLELIA/src/aanwezigheden/Aanwezigheden.Web:be.evtevik.aanwezigheden.db/schema.sql
+APPS="aanwezigheden:8081:9081:Aanwezigheden.Web:be.evtevik.aanwezigheden.db/schema.sql
 sellanex:8082:9082:003_SellaNex/src:003_SellaNex/schema.sql"
 
 stop() {
