@@ -7,7 +7,7 @@ cd "$(dirname "$0")"
 ROOT=$PWD
 RUN=$ROOT/.run
 APPS="aanwezigheden:8081:9081:Aanwezigheden.Web:be.evtevik.aanwezigheden.db/schema.sql
-sellanex:8082:9082:003_SellaNex/src:003_SellaNex/schema.sql"
+sellanex:8082:9082:SellaNex/src:SellaNex/schema.sql"
 
 stop() {
     for pid in "$RUN"/*.pid; do
