@@ -5,7 +5,7 @@ namespace be.evtevik.aanwezigheden.db.Model
     public class Event
     {
         public virtual int Id { get; set; }
-        public virtual int CatrgotyId { get; set; }
+        public virtual int CategoryId { get; set; }
         public virtual string Title { get; set; }
         public virtual string Description { get; set; }
         public virtual string Location { get; set; }
