@@ -39,11 +39,11 @@ namespace be.evtevik.aanwezigheden.web
                     SVFasadeImpl.GetEventInstancesList();
                 for (var i = 0; i < eisList.Count; i++)
                 {
-                    EventInstance memberPresenceCount = eisList[i];
+                    EventInstance eventInstance = eisList[i];
                     var tableRow = new TableRow();
                     tableRow.Attributes.Add(
                         "onclick",
-                        "showPresences(" + memberPresenceCount.Id + ")");
+                        "showPresences(" + eventInstance.Id + ")");
                     tableRow.CssClass = i % 2 == 0
                                             ? "interactiveEvenRow"
                                             : "interactiveOddRow";
@@ -51,30 +51,30 @@ namespace be.evtevik.aanwezigheden.web
                     var tableCell = new TableCell
                     {
                         Text =
-                            memberPresenceCount.PresenceCount.ToString(
+                            eventInstance.PresenceCount.ToString(
                             CultureInfo.InvariantCulture)
                     };
                     var tableCell2 = new TableCell
                     {
-                        Text = Server.HtmlEncode(memberPresenceCount.Event.Title)
+                        Text = Server.HtmlEncode(eventInstance.Event.Title)
                     };
                     var tableCell3 = new TableCell
                     {
                         Text =
-                            memberPresenceCount.StartDate.ToString(
+                            eventInstance.StartDate.ToString(
                                 "dd/MM/yyyy HH:mm")
                     };
                     var tableCell4 = new TableCell
                     {
                         Text =
-                            memberPresenceCount.EndDate.ToString("dd/MM/yyyy HH:mm")
+                            eventInstance.EndDate.ToString("dd/MM/yyyy HH:mm")
                     };
                     var tableCell5 = new TableCell
                     {
-                        Text = Server.HtmlEncode(memberPresenceCount.Event.Category.Name),
+                        Text = Server.HtmlEncode(eventInstance.Event.Category.Name),
                         ForeColor =
                             ColorTranslator.FromHtml(
-                                memberPresenceCount.Event.Category.Color)
+                                eventInstance.Event.Category.Color)
                     };
                     tableRow.Cells.Add(tableCell);
                     tableRow.Cells.Add(tableCell2);

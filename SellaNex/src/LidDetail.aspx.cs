@@ -299,7 +299,7 @@ namespace be.evtevik.SellaNex
                     ForeColor = boolToColor(presence.WearingHelmet)
 
                 };
-                TableCell presentOnStart = new TableCell() {
+                TableCell presentOnStop = new TableCell() {
                     Text = boolToText(presence.PresentOnStop),
                     ForeColor = boolToColor(presence.PresentOnStop)
                 };
@@ -311,7 +311,7 @@ namespace be.evtevik.SellaNex
                 row.Cells.Add(present);
                 row.Cells.Add(inClubClothes);
                 row.Cells.Add(wearHelmet);
-                row.Cells.Add(presentOnStart);
+                row.Cells.Add(presentOnStop);
 
                 tblPresences.Rows.Add(row);
             }

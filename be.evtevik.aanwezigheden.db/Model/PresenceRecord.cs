@@ -32,11 +32,11 @@ namespace be.evtevik.aanwezigheden.db.Model
                 if (eventInstanceId > -1)
                 {
                     IList<Member> members = SVFasadeImpl.GetMembersList();
-                    IList<Presence> Presences = SVFasadeImpl.GetPresenceList(eventInstanceId);
+                    IList<Presence> presences = SVFasadeImpl.GetPresenceList(eventInstanceId);
 
                     foreach (var member in members)
                     {
-                        Presence presence = Presences.SingleOrDefault(p => p.Member.Id == member.Id);
+                        Presence presence = presences.SingleOrDefault(p => p.Member.Id == member.Id);
                         PresenceRecord record = new PresenceRecord { MemberId = member.Id, Name = member.Name, EventInstanceId = eventInstanceId };
 
                         if (presence == null)
