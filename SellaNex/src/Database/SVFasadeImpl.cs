@@ -49,16 +49,13 @@ namespace be.evtevik.SellaNex.Database
             Season season = GetCurrentSeason();
 
             ICriteria crit = session.CreateCriteria(typeof(EventInstance));
-            ICriterion expr = Restrictions.Between("StartDate", season.StartDate, season.EndDate);
-            crit.Add(expr);
+            crit.Add(Restrictions.Between("StartDate", season.StartDate, season.EndDate));
 
-            Order order = new Order("StartDate", true);
-            crit.AddOrder(order);
+            crit.AddOrder(new Order("StartDate", true));
             crit.SetFetchMode("Event", FetchMode.Join);
             crit.SetFetchMode("EventDetail", FetchMode.Join);
             crit.SetFetchMode("Category", FetchMode.Join);
-            IList<EventInstance> list = crit.List<EventInstance>();
-            return list;
+            return crit.List<EventInstance>();
         }
         /// <summary>
         /// Retrieves an event based on its eventInstanceId.
@@ -69,10 +66,8 @@ namespace be.evtevik.SellaNex.Database
         {
             ISession session = NHibernateHttpModule.CurrentSession;
             ICriteria crit = session.CreateCriteria(typeof(EventInstance));
-            ICriterion expr = Restrictions.Eq("Id", eventInstanceId);
-            crit.Add(expr);
-            EventInstance ei = crit.UniqueResult<EventInstance>();
-            return ei;
+            crit.Add(Restrictions.Eq("Id", eventInstanceId));
+            return crit.UniqueResult<EventInstance>();
         }
         #endregion
         #region Category
@@ -81,10 +76,8 @@ namespace be.evtevik.SellaNex.Database
         {
             ISession session = NHibernateHttpModule.CurrentSession;
             ICriteria crit = session.CreateCriteria(typeof(Category));
-            Order order = new Order("Order", true);
-            crit.AddOrder(order);
-            IList<Category> list = crit.List<Category>();
-            return list;
+            crit.AddOrder(new Order("Order", true));
+            return crit.List<Category>();
         }
         #endregion
 
@@ -93,10 +86,8 @@ namespace be.evtevik.SellaNex.Database
         {
             ISession session = NHibernateHttpModule.CurrentSession;
             ICriteria crit = session.CreateCriteria(typeof(Member));
-            Order order = new Order("Name", true);
-            crit.AddOrder(order);
-            IList<Member> list = crit.List<Member>();
-            return list;
+            crit.AddOrder(new Order("Name", true));
+            return crit.List<Member>();
         }
         public static void UpdateMember(Member member)
         {
@@ -114,8 +105,7 @@ namespace be.evtevik.SellaNex.Database
             ISession session = NHibernateHttpModule.CurrentSession;
             // query member
             ICriteria crit = session.CreateCriteria(typeof(Member));
-            ICriterion expr = Restrictions.Eq("MemberId", memberId);
-            crit.Add(expr);
+            crit.Add(Restrictions.Eq("MemberId", memberId));
             Member member = crit.UniqueResult<Member>();
             // delete presences
             foreach (Presence p in member.Presences)
@@ -127,10 +117,8 @@ namespace be.evtevik.SellaNex.Database
         {
             ISession session = NHibernateHttpModule.CurrentSession;
             ICriteria crit = session.CreateCriteria(typeof(Member));
-            ICriterion expr = Restrictions.Eq("MemberId", memberId);
-            crit.Add(expr);
-            Member member = crit.UniqueResult<Member>();
-            return member;
+            crit.Add(Restrictions.Eq("MemberId", memberId));
+            return crit.UniqueResult<Member>();
         }
         #endregion
 
@@ -139,23 +127,17 @@ namespace be.evtevik.SellaNex.Database
         {
             ISession session = NHibernateHttpModule.CurrentSession;
             ICriteria crit = session.CreateCriteria(typeof(Presence));
-            Order order = new Order("EventInstance.Id", true);
-            Order order2 = new Order("Member.MemberId", true);
-            crit.AddOrder(order);
-            crit.AddOrder(order2);
-            IList<Presence> list = crit.List<Presence>();
-            return list;
+            crit.AddOrder(new Order("EventInstance.Id", true));
+            crit.AddOrder(new Order("Member.MemberId", true));
+            return crit.List<Presence>();
         }
         public static IList<Presence> GetPresenceList(int eventInstanceId)
         {
             ISession session = NHibernateHttpModule.CurrentSession;
             ICriteria crit = session.CreateCriteria(typeof(Presence));
-            ICriterion expr = Restrictions.Eq("EventInstance.Id", eventInstanceId);
-            crit.Add(expr);
-            Order order = new Order("Member.MemberId", true);
-            crit.AddOrder(order);
-            IList<Presence> list = crit.List<Presence>();
-            return list;
+            crit.Add(Restrictions.Eq("EventInstance.Id", eventInstanceId));
+            crit.AddOrder(new Order("Member.MemberId", true));
+            return crit.List<Presence>();
         }
         public static IList<Presence> GetMemberPresenceList(int memberId)
         {
@@ -166,18 +148,15 @@ namespace be.evtevik.SellaNex.Database
             crit.CreateAlias("EventInstance", "event");
             crit.Add(Restrictions.Eq("Member.MemberId", memberId));
             crit.Add(Restrictions.Between("event.StartDate", season.StartDate, season.EndDate));
-            Order order = new Order("event.StartDate", true);
-            crit.AddOrder(order);
-            IList<Presence> list = crit.List<Presence>();
-            return list;
+            crit.AddOrder(new Order("event.StartDate", true));
+            return crit.List<Presence>();
         }
         public static Presence GetPresence(int presenceId)
         {
             ISession session = NHibernateHttpModule.CurrentSession;
             ICriteria crit = session.CreateCriteria(typeof(Presence));
             crit.Add(Restrictions.Eq("PresenceId", presenceId));
-            Presence presence = crit.UniqueResult<Presence>();
-            return presence;
+            return crit.UniqueResult<Presence>();
         }
         public static Presence InsertPresence(Presence presence)
         {
@@ -195,8 +174,7 @@ namespace be.evtevik.SellaNex.Database
             ISession session = NHibernateHttpModule.CurrentSession;
             // query presence
             ICriteria crit = session.CreateCriteria(typeof(Presence));
-            ICriterion expr = Restrictions.Eq("PresenceId", presenceId);
-            crit.Add(expr);
+            crit.Add(Restrictions.Eq("PresenceId", presenceId));
             Presence presence = crit.UniqueResult<Presence>();
             session.Delete(presence);
         }
@@ -213,11 +191,9 @@ namespace be.evtevik.SellaNex.Database
             Season season = GetCurrentSeason();
 
             ICriteria crit = session.CreateCriteria(typeof(PresenceCount));
-            ICriterion expr = Restrictions.Eq("SeasonId", season.SeasonId);
-            crit.Add(expr);
+            crit.Add(Restrictions.Eq("SeasonId", season.SeasonId));
 
-            Order order = new Order("MemberId", true);
-            crit.AddOrder(order);
+            crit.AddOrder(new Order("MemberId", true));
             return crit.List<PresenceCount>();
         }
         #endregion
@@ -227,8 +203,7 @@ namespace be.evtevik.SellaNex.Database
             ISession session = NHibernateHttpModule.CurrentSession;
             ICriteria crit = session.CreateCriteria(typeof(User));
             crit.Add(Restrictions.Eq("Name", username));
-            User user = crit.UniqueResult<User>();
-            return user;
+            return crit.UniqueResult<User>();
         }
         #endregion
         #region Season
@@ -236,16 +211,14 @@ namespace be.evtevik.SellaNex.Database
         {
             ISession session = NHibernateHttpModule.CurrentSession;
             ICriteria crit = session.CreateCriteria(typeof(Season));
-            Order order = new Order("StartDate", false);
-            crit.AddOrder(order);
+            crit.AddOrder(new Order("StartDate", false));
             return crit.List<Season>();
         }
         public static Season GetSeason(int seasonId)
         {
             ISession session = NHibernateHttpModule.CurrentSession;
             ICriteria crit = session.CreateCriteria(typeof(Season));
-            ICriterion expr = Restrictions.Eq("SeasonId", seasonId);
-            crit.Add(expr);
+            crit.Add(Restrictions.Eq("SeasonId", seasonId));
             return crit.UniqueResult<Season>();
         }
         public static Season InsertSeason(Season season)
@@ -264,8 +237,7 @@ namespace be.evtevik.SellaNex.Database
             ISession session = NHibernateHttpModule.CurrentSession;
             // query obj
             ICriteria crit = session.CreateCriteria(typeof(Season));
-            ICriterion expr = Restrictions.Eq("SeasonId", seasonId);
-            crit.Add(expr);
+            crit.Add(Restrictions.Eq("SeasonId", seasonId));
             Season season = crit.UniqueResult<Season>();
             session.Delete(season);
         }
