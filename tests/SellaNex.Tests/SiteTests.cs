@@ -9,7 +9,7 @@ using Xunit;
 
 namespace be.evtevik.SellaNex.Tests
 {
-    /// <summary>Each job done as a user would, over HTTP against the app as start.sh runs it.</summary>
+    /// <summary>The pages used as a user would, over HTTP against the app as start.sh runs it.</summary>
     public class SiteTests
     {
         private const string M = WebFormsClient.Main;
