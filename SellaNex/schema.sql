@@ -1,4 +1,4 @@
--- Database schema of SellaNex (SellaNex), created by start.sh and test.sh when missing.
+-- Database schema of SellaNex, created by start.sh and test.sh when missing.
 CREATE TABLE IF NOT EXISTS Users (
     UserId serial PRIMARY KEY,
     Name varchar(50) NOT NULL UNIQUE,
